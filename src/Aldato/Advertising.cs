@@ -1,0 +1,202 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Data;
+using System.Threading;
+using Microsoft.Win32;
+
+namespace Aldato
+{
+	public partial class Advertising : System.ComponentModel.Component
+	{
+        private System.ComponentModel.Container components = null;
+        public int m_LastUpdate;
+        public int m_prodId;
+        public string m_sVersion;
+        public string m_UpdateMessage;
+        public string m_UpdateURL;
+
+        public Advertising(System.ComponentModel.IContainer container)
+		{
+            ///
+            /// Required for Windows.Forms Class Composition Designer support
+            ///
+            bool constructed = false;
+            try
+            {
+                container.Add(this);
+                InitializeComponent();
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                    base.Dispose(true);
+            }
+		}
+
+        /// <summary>
+        /// Unlike the designer constructor, this one does not register with a container, so the
+        /// owner must dispose it.
+        /// </summary>
+        public Advertising(Int32 prodId, string sVer)
+        {
+            bool constructed = false;
+            try
+            {
+                m_prodId = prodId;
+                m_sVersion = sVer;
+                InitializeComponent();
+
+                InitAdList();
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                    base.Dispose(true);
+            }
+        }
+        /// <summary>
+        /// These arrays are static and InitAdList only appends, so each new instance or repeated
+        /// call adds the entries again.
+        /// </summary>
+        public static string[] m_AdText = new string[0];
+        public static string[] m_AdLink = new string[0];
+        public static bool m_bHttpError = false;
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        private void __Dispose()
+        {
+            if (components != null)
+            {
+                components.Dispose();
+            }
+        }
+
+        private void InitializeComponent()
+        {
+            components = new System.ComponentModel.Container();
+        }
+        public void InitAdList()
+        {
+            string ss = null, str = null;
+            int i;
+            string tmp = null, tmp1 = null, rss=null;
+
+            object tt = (object)null;
+
+            // The stored list uses the same format as the defaults below: one "id,url,text" entry
+            // per line.
+            tt = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PrivaRen\", "ad", "");
+            if(tt!=null)
+                ss = (string)tt;
+            else
+                ss = "";
+
+            // The value name carries the product id, e.g. prodId 14 reads "time14". The cast
+            // assumes a DWORD value.
+            tt = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PrivaRen\",
+                "time" + String.Format("{0:D}", m_prodId), (Int32)0);
+            if (tt != null)
+                m_LastUpdate = (Int32)tt;
+            else
+                m_LastUpdate = 0;
+
+            // Anything shorter than 10 characters, including a missing value, is treated as no
+            // stored list and replaced with the built-in defaults.
+            if (ss.Length < 10)
+            {
+                ss = "2,http://www.privaren.example/dvd-converter.html,DVD Converter - rips and converts your DVD video into avi, mpeg files\n";
+                ss += "18,http://www.privaren.example/converter.html,Movie Converter - converts and resizes Avi, Mpeg, Mov, etc. video\n";
+                ss += "14,http://www.privaren.example/3gp-converter.html,3gp Converter - converts video for you mobile\n";
+                ss += "13,http://www.privaren.example/downloader.html,Movie Downloader - searches and downloads video, music, pictures from the site\n";
+                ss += "8,http://www.privaren.example/splitter.html,Movie Splitter - helps you to split movie into small video clips\n";
+                ss += "12,http://www.privaren.example/photo-gallery.html,Photo Gallery - helps you to create photo and video album\n";
+                ss += "19,http://www.privaren.example/video-joiner.html,Movie Joiner - joins several video files into large one";
+            }
+
+		    while(ss.Length > 0)
+		    {
+			    i = ss.IndexOf("\n");
+			    // When no newline is found, the remainder is the last entry. A line starting with
+			    // a newline (i == 0) is also taken whole as the remainder.
+			    if(i > 0)
+			    {
+				    str = ss.Substring(0, i);
+				    ss = ss.Substring(i+1);
+			    }
+			    else
+			    {
+				    str = ss;
+				    ss = "";
+			    }
+			    i = str.IndexOf(",");
+			    // Lines without a comma after at least one character are skipped.
+			    if(i > 0)
+			    {
+				    rss = str.Substring(0, i);
+
+                    // The running product's own entry is left out, so the list only promotes other
+                    // products.
+                    if(String.Compare(rss, String.Format("{0:D}", m_prodId))==0)
+                        continue;
+
+
+				    str = str.Substring(i + 1);
+				    i = str.IndexOf(",");
+				    if(i > 0)
+				    {
+					    // The link goes through a redirect with the id and target page, e.g. id 2
+					    // and ".../dvd-converter.html" give "...c?a=2&u=.../dvd-converter.html".
+					    tmp = "http://a.privaren.example/cgi-bin/c?a=" +
+					          rss + "&u=" +
+					          str.Substring(0, i);
+					    tmp1 = str.Substring(i + 1);
+                        // Both arrays grow together, so index n of m_AdText always matches index n
+                        // of m_AdLink.
+                        Array.Resize(ref m_AdText, m_AdText.Length + 1);
+                        Array.Resize(ref m_AdLink, m_AdLink.Length + 1);
+                        m_AdText.SetValue(tmp1, m_AdText.Length - 1);
+                        m_AdLink.SetValue(tmp, m_AdLink.Length - 1);
+				    }
+			    }
+		    }
+        }
+        public unsafe void CheckForUpdate(char* sMes, char* sURL)
+        {
+            Thread t = null;
+
+            // Both pointers must point to null-terminated strings; they are copied before the
+            // thread starts, so the caller's buffers may be released afterwards.
+            m_UpdateMessage = new string(sMes);
+            m_UpdateURL = new string(sURL);
+
+            t = new Thread(new ThreadStart(this.CheckForUpdateAction));
+            // A background thread does not keep the process alive when the application exits.
+            t.IsBackground = true;
+            t.Start();
+        }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    __Dispose();
+                }
+                finally
+                {
+                    base.Dispose(disposing);
+                }
+            }
+            else
+            {
+                base.Dispose(disposing);
+            }
+        }
+
+    }
+}
