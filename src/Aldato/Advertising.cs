@@ -1,5 +1,8 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
+using System.Diagnostics;
+using System.Net;
 using System.Windows.Forms;
 using System.Data;
 using System.Threading;
@@ -179,6 +182,40 @@ namespace Aldato
             t.IsBackground = true;
             t.Start();
         }
+        /// <summary>
+        /// At most once a day asks the maker's server for the newest version and the ad list,
+        /// stores the list and offers the download of a newer version.
+        /// </summary>
+        public void CheckForUpdateAction()
+        {
+            Int32 now = (Int32)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            string answer = null;
+
+            if (now - m_LastUpdate < 24 * 60 * 60)
+                return;
+            try
+            {
+                answer = new WebClient().DownloadString(ConfigurationManager.AppSettings["ServerUrl"] +
+                    "u?p=" + String.Format("{0:D}", m_prodId) + "&v=" + Uri.EscapeDataString(m_sVersion));
+            }
+            catch (WebException)
+            {
+                m_bHttpError = true;
+                return;
+            }
+            // The first line is the newest version, the others the ad list.
+            int i = answer.IndexOf("\n");
+            string version = (i >= 0 ? answer.Substring(0, i) : answer).Trim();
+            Registry.SetValue(@"HKEY_CURRENT_USER\SOFTWARE\PrivaRen\", "ad", i >= 0 ? answer.Substring(i + 1) : "");
+            Registry.SetValue(@"HKEY_CURRENT_USER\SOFTWARE\PrivaRen\",
+                "time" + String.Format("{0:D}", m_prodId), now, RegistryValueKind.DWord);
+            m_LastUpdate = now;
+
+            if (version.Length > 0 && version != m_sVersion &&
+                MessageBox.Show(m_UpdateMessage, "Update", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                Process.Start(m_UpdateURL);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)

@@ -2,7 +2,9 @@ namespace Aldato
 {
     using Microsoft.Win32;
     using System;
+    using System.Configuration;
     using System.Diagnostics;
+    using System.Net;
     using System.Drawing;
     using System.Windows.Forms;
 
@@ -267,6 +269,42 @@ namespace Aldato
         private void regPageBtn_Click(object sender, EventArgs e)
         {
             Process.Start(this.m_registerUrl);
+        }
+
+        /// <summary>
+        /// Asks the registration server for this product's code for the email, stores it and
+        /// checks it as the constructor does.
+        /// </summary>
+        private void registerBtn_Click(object sender, EventArgs e)
+        {
+            string regEmail = this.email.Text;
+            string regKey = null;
+            if (regEmail.Length <= 3)
+            {
+                MessageBox.Show(this, "Enter the email which you used while registering.", "Registration");
+                return;
+            }
+            try
+            {
+                regKey = new WebClient().DownloadString(ConfigurationManager.AppSettings["ServerUrl"] +
+                    "r?p=" + this.m_prodId + "&e=" + Uri.EscapeDataString(regEmail)).Trim();
+            }
+            catch (WebException)
+            {
+            }
+            if ((regKey != null) && (regKey.Length == 0x40))
+            {
+                string regKeyPath = "HKEY_CURRENT_USER\\SOFTWARE\\PrivaRen\\" + this.m_productName;
+                Registry.SetValue(regKeyPath, "code", regKey);
+                Registry.SetValue(regKeyPath, "email", regEmail);
+                if (string.Compare(this.getRK(regKey.Substring(0x20, 0x20), regEmail), regKey.Substring(0, 0x20)) == 0)
+                {
+                    this.m_RegResult = 1;
+                    this.Close();
+                    return;
+                }
+            }
+            MessageBox.Show(this, "Registration failed.", "Registration");
         }
 
         private void tryBtn_Click(object sender, EventArgs e)

@@ -1037,15 +1037,15 @@ Int32 wIDNewItem, string lpNewItem);
         /// Gets file name from added file
         /// </summary>
         /// <param name="fullPath">Full path and file name</param>
-        /// <returns>File name after last backslash in passed string</returns>
+        /// <returns>File name after last backslash or slash in passed string</returns>
         private string getFileName(string fullPath) {
 
             if (fullPath.Length == 0) return "";            
             
-            int retPos = fullPath.LastIndexOf("\\");
+            int retPos = fullPath.LastIndexOfAny("\\/".ToCharArray());
             string tempStr = null;
 
-            // Returns the part after the last backslash. A backslash at index 0, or at the end,
+            // Returns the part after the last backslash or slash. One at index 0, or at the end,
             // returns the whole path.
             if(retPos > 0 && retPos + 1 < fullPath.Length)  {                
                 tempStr = fullPath.Substring(retPos + 1, fullPath.Length - retPos - 1);
@@ -1442,6 +1442,95 @@ Int32 wIDNewItem, string lpNewItem);
                 tEvent = new TreeViewEventArgs(profileTree.SelectedNode);
                 profileTree_AfterSelect(sender, tEvent);
             }
+        }
+
+        /// <summary>
+        /// Adds the chosen files: each is probed, may ask for its streams, and gets an output of
+        /// the selected container.
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        unsafe private void addFileBtn_Click(object sender, EventArgs e) {
+            if (openFileDlg.ShowDialog() != DialogResult.OK) return;
+            addWork = true;
+            foreach (string file in openFileDlg.FileNames) {
+                ConvertParams convertParams = new ConvertParams();
+                if (!Transcoder.probeFile(file, convertParams.inputFormat)) {
+                    MessageBox.Show(this, "File " + file + " is not a video file.", "Add Video File");
+                    continue;
+                }
+                if (Transcoder.videoStreams[0] != null && Transcoder.audioStreams[0] != null) {
+                    StreamSelectForm.needToShow = false;
+                    StreamSelectForm streamSelectForm = new StreamSelectForm(Transcoder.videoStreams, Transcoder.audioStreams, Transcoder.subtitleStreams, convertParams.inputFormat);
+                    if (StreamSelectForm.needToShow) streamSelectForm.ShowDialog(this);
+                }
+                *convertParams.outputFormat = *convertParams.inputFormat;
+                string outputName = Module1.ot((sbyte*)convertParams.inputFormat);
+                if (outputDir.Length > 0) outputName = outputDir + getFileName(outputName);
+                Module1.strcpy_s((sbyte*)convertParams.outputFormat, 260, Module1.os(getUniName(outputName, getFileExtFromFormat(Module1.os(outputFormatCbx.Text)))));
+                Module1.ox(convertParams.outputFormat, Module1.os(outputFormatCbx.Text));
+                convertFilesList.Add(convertParams);
+                Transcoder.convertParams = convertParams;
+            }
+            addWork = false;
+            displayFileList();
+        }
+
+        /// <summary>
+        /// Returns the file extension, with its dot, of an output container
+        /// </summary>
+        unsafe private string getFileExtFromFormat(sbyte* format) {
+            string name = Module1.ot(format);
+            if (name == "mpeg" || name == "vcd") return ".mpg";
+            if (name == "dvd") return ".vob";
+            return "." + name;
+        }
+
+        /// <summary>
+        /// Returns the save dialog's filter index (from 1) of an output container
+        /// </summary>
+        unsafe private int getFilterIndexFromFormat(sbyte* format) {
+            return outputFormatCbx.Items.IndexOf(Module1.ot(format)) + 1;
+        }
+
+        private void widthTbx_TextChanged(object sender, EventArgs e) {
+            setResolution(widthTbx, heightTbx, true);
+        }
+
+        private void heightTbx_TextChanged(object sender, EventArgs e) {
+            setResolution(heightTbx, widthTbx, false);
+        }
+
+        /// <summary>
+        /// Writes the typed width or height to the selected output. With Proportional checked
+        /// the other box follows the input's aspect ratio, rounded to an even number.
+        /// </summary>
+        unsafe private void setResolution(TextBox typed, TextBox other, bool width) {
+            ConvertParams convertParams = findParamsInList("");
+            int size;
+            if (changeWork || convertParams == null || !Int32.TryParse(typed.Text, out size)) return;
+            if (width) convertParams.outputFormat->width = size;
+            else convertParams.outputFormat->height = size;
+            if (!proportionalChck.Checked || !aspect_return) return;
+            if (convertParams.inputFormat->width <= 0 || convertParams.inputFormat->height <= 0) return;
+            aspect_ratio = (float)convertParams.inputFormat->width / convertParams.inputFormat->height;
+            // aspect_return stays false while the other box is set, so its handler does not
+            // set this box in turn.
+            aspect_return = false;
+            other.Text = Convert.ToString((int)Math.Round((width ? size / aspect_ratio : size * aspect_ratio) / 2) * 2);
+            aspect_return = true;
+        }
+
+        private void changeAdTimer_Tick(object sender, EventArgs e) {
+            ShowAd();
+        }
+
+        private void productAd_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
+            Process.Start((string)Advertising.m_AdLink.GetValue(adIterator));
+        }
+
+        private void aldatoLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
+            Process.Start("http://www.privaren.example/");
         }
 
         private static bool addWork = false;

@@ -261,6 +261,16 @@ namespace VideoConverterWF
             }
         }
 
+        /// <summary>
+        /// Keeps the chosen streams' indices in the file's FormatInfo, where the engine reads them.
+        /// </summary>
+        private unsafe void OKBtn_Click(object sender, System.EventArgs e)
+        {
+            m_fi->videoStream = m_vs[videoCbx.SelectedIndex]->index;
+            m_fi->audioStream = m_as[audioCbx.SelectedIndex]->index;
+            Close();
+        }
+
         private void comboBox2_SelectedIndexChanged(object sender, System.EventArgs e)
         {
 
