@@ -105,7 +105,7 @@ public static unsafe class Transcoder
         ffmpeg.ErrorDataReceived += (sender, e) => { if (e.Data != null && e.Data.Trim().Length > 0) error = e.Data; };
         ffmpeg.OutputDataReceived += (sender, e) => {
             long done;
-            if (e.Data != null && e.Data.StartsWith("out_time_us=") && long.TryParse(e.Data.Substring(12), out done) && length > 0)
+            if (!stopProcess && e.Data != null && e.Data.StartsWith("out_time_us=") && long.TryParse(e.Data.Substring(12), out done) && length > 0)
                 progressDelegate((int)(done / 10000 / length));
         };
         ffmpeg.BeginOutputReadLine();

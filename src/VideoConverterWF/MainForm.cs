@@ -701,7 +701,8 @@ namespace VideoConverterWF {
         }
 
         private void handleEvent(int eventCode) {
-            if (this.InvokeRequired) {
+            // A closed window has no handle to invoke on; handleEventUI ignores the event then.
+            if (this.InvokeRequired && !exitRequest) {
                 DoHandleEvent eventDelInst = new DoHandleEvent(handleEventUI);
                 object[] parameters = { eventCode };
                 this.Invoke(eventDelInst, parameters);
@@ -1114,6 +1115,8 @@ Int32 wIDNewItem, string lpNewItem);
                 changeWork = true;
                 param = findParamsInList(e.Item.Text);
                 if (param != null) {
+                    // The "..." dialog works on the engine's current file: the one selected.
+                    Transcoder.convertParams = param;
                     outputFileTxt.Text = Module1.ot((sbyte*)param.outputFormat); 
                     widthTbx.Text = Convert.ToString(param.outputFormat->width);
                     heightTbx.Text = Convert.ToString(param.outputFormat->height);

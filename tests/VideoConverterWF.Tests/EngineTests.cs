@@ -50,7 +50,7 @@ public unsafe class EngineTests
     {
         string dir = Ui.Folder();
         using (Window w = new Window(registered: true)) {
-            w.Add(new[] { Ui.Clip(dir, "long.avi", "640x480", 120), Ui.Clip(dir, "next.avi", "320x240", 1) });
+            w.Add(new[] { Ui.Clip(dir, "long.avi", "640x480", 30), Ui.Clip(dir, "next.avi", "320x240", 1) });
             bool started = false;
             ProgressDelegate window = Transcoder.progressDelegate;
             Transcoder.progressDelegate = p => { started = true; window(p); };
@@ -65,6 +65,32 @@ public unsafe class EngineTests
             Assert.True(w.Get<TextBox>("outputFileTxt").Enabled);
             Assert.False(File.Exists(w.Outputs.Items[1].Text));
         }
+    }
+
+    [Fact]
+    public void ClosingTheWindowStopsARunningConversion()
+    {
+        string dir = Ui.Folder();
+        Window w = new Window(registered: true);
+        w.Add(new[] { Ui.Clip(dir, "long.avi", "640x480", 30) });
+        bool started = false;
+        ProgressDelegate window = Transcoder.progressDelegate;
+        Transcoder.progressDelegate = p => { started = true; window(p); };
+        object failure = null;
+        UnhandledExceptionEventHandler worker = (s, e) => failure = e.ExceptionObject;
+        AppDomain.CurrentDomain.UnhandledException += worker;
+        try {
+            Ui.Run(() => {
+                Ui.Click(w.Form, "convertBtn");
+                Ui.Until(() => started);
+                w.Form.Close();
+            }, Ui.Answer(DialogResult.Yes));
+            Assert.True(w.Form.IsDisposed);
+            Assert.True(Transcoder.convertFilesList[0].convertThread.Join(TimeSpan.FromSeconds(10)));
+        } finally {
+            AppDomain.CurrentDomain.UnhandledException -= worker;
+        }
+        Assert.Null(failure);
     }
 
     [Fact]

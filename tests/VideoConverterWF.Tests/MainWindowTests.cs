@@ -111,18 +111,19 @@ public unsafe class MainWindowTests
     }
 
     [Fact]
-    public void SaveDialogOpensOnTheOutputsContainerAndSetsTheName()
+    public void SaveDialogOpensOnTheSelectedOutputsContainerAndSetsItsName()
     {
         string dir = Ui.Folder();
         using (Window w = new Window()) {
-            w.Add(new[] { Ui.Clip(dir, "a.avi", "320x240", 1) });
+            w.Add(new[] { Ui.Clip(dir, "a.avi", "320x240", 1), Ui.Clip(dir, "b.avi", "320x240", 1) });
+            w.Select(0);
             w.Get<ComboBox>("outputFormatCbx").SelectedItem = "flv";
             SaveFileDialog dialog = w.Get<SaveFileDialog>("saveFileDlg");
             int filter = 0;
             string chosen = Path.Combine(dir, "chosen.flv");
             Ui.Run(() => Ui.Click(w.Form, "saveFileBtn"), f => { filter = dialog.FilterIndex; Ui.Choose(dialog, chosen)(f); });
             Assert.Equal(9, filter);
-            Assert.Equal(chosen, w.Outputs.Items[0].Text);
+            Assert.Equal(new[] { chosen, Path.Combine(dir, "b0.avi") }, w.Outputs.Items.Cast<ListViewItem>().Select(i => i.Text));
         }
     }
 
