@@ -59,22 +59,21 @@ public static unsafe class Transcoder
         fi->audioStream = -1;
         int audioBitrates = 0;
         foreach (Dictionary<string, string> stream in streams) {
-            if (value(stream, "codec_type") == "audio") audioBitrates += (int)number(stream, "bit_rate");
-        }
-        foreach (Dictionary<string, string> stream in streams) {
             if (value(stream, "codec_type") == "video" && fi->width == 0) {
                 fi->videoStream = (int)number(stream, "index");
                 fi->width = (int)number(stream, "width");
                 fi->height = (int)number(stream, "height");
-                // Containers such as avi give no video bit rate: the rest of the file's is taken.
                 fi->vbitrate = (int)number(stream, "bit_rate");
-                if (fi->vbitrate == 0) fi->vbitrate = Math.Max(0, (int)number(container, "bit_rate") - audioBitrates);
-            } else if (value(stream, "codec_type") == "audio" && fi->audioStream < 0) {
+            } else if (value(stream, "codec_type") == "audio") {
+                audioBitrates += (int)number(stream, "bit_rate");
+                if (fi->audioStream >= 0) continue;
                 fi->audioStream = (int)number(stream, "index");
                 fi->bitrate = (int)number(stream, "bit_rate");
                 fi->samplerate = (int)number(stream, "sample_rate");
             }
         }
+        // Containers such as avi give no video bit rate: the rest of the file's is taken.
+        if (fi->vbitrate == 0) fi->vbitrate = Math.Max(0, (int)number(container, "bit_rate") - audioBitrates);
         return true;
     }
 

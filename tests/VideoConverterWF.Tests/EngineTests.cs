@@ -50,7 +50,7 @@ public unsafe class EngineTests
     {
         string dir = Ui.Folder();
         using (Window w = new Window(registered: true)) {
-            w.Add(new[] { Ui.Clip(dir, "long.avi", "640x480", 30), Ui.Clip(dir, "next.avi", "320x240", 1) });
+            w.Add(new[] { Ui.Clip(dir, "long.avi", "640x480", 60), Ui.Clip(dir, "next.avi", "320x240", 1) });
             bool started = false;
             ProgressDelegate window = Transcoder.progressDelegate;
             Transcoder.progressDelegate = p => { started = true; window(p); };
@@ -72,7 +72,7 @@ public unsafe class EngineTests
     {
         string dir = Ui.Folder();
         Window w = new Window(registered: true);
-        w.Add(new[] { Ui.Clip(dir, "long.avi", "640x480", 30) });
+        w.Add(new[] { Ui.Clip(dir, "long.avi", "640x480", 60) });
         bool started = false;
         ProgressDelegate window = Transcoder.progressDelegate;
         Transcoder.progressDelegate = p => { started = true; window(p); };

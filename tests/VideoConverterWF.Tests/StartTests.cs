@@ -34,6 +34,7 @@ public class StartTests
     public void TryRunsTheTrialAndExitAsksFirst()
     {
         Ui.ClearRegistry();
+        Advertising.m_bHttpError = false;
         MainForm main = null;
         string ad = null;
         Action<Form> close = f => f.Close();
@@ -46,5 +47,7 @@ public class StartTests
         Assert.False(main.registered);
         Assert.Contains(ad, Advertising.m_AdText);
         Assert.True(main.IsDisposed);
+        // The update check asked the server, which is down.
+        Ui.Until(() => Advertising.m_bHttpError);
     }
 }
