@@ -1185,6 +1185,7 @@ Int32 wIDNewItem, string lpNewItem);
                         param.outputFormat->height = newParam.outputFormat->height;
                         param.outputFormat->vbitrate = newParam.outputFormat->vbitrate;
                         param.outputFormat->quality = newParam.outputFormat->quality;
+                        param.outputFormat->acodec = newParam.outputFormat->acodec;
                         param.outputFormat->abitrate = newParam.outputFormat->abitrate;
                         param.outputFormat->asamplerate = newParam.outputFormat->asamplerate;
                         param.outputFormat->width = newParam.outputFormat->width;                        

@@ -71,6 +71,8 @@ public unsafe class DialogTests
             Assert.Equal(new[] { "wmv", "320x240", "768 Kbps", "96 Kbps" },
                 w.Outputs.Items[1].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Select(s => s.Text));
             Assert.Equal(Path.Combine(dir, "b0.wmv"), w.Outputs.Items[1].Text);
+            Assert.Equal(new[] { "wmav1", "wmav1" }, Ui.Get<System.Collections.Generic.List<ConvertParams>>(w.Form, "convertFilesList")
+                .Select(p => Module1.encoder(1, p.outputFormat->acodec)));
         }
     }
 
