@@ -61,8 +61,8 @@ namespace Aldato
             }
         }
         /// <summary>
-        /// These arrays are static and InitAdList only appends, so each new instance or repeated
-        /// call adds the entries again.
+        /// These arrays are static; each InitAdList call, and so each new instance, fills them
+        /// anew.
         /// </summary>
         public static string[] m_AdText = new string[0];
         public static string[] m_AdLink = new string[0];
@@ -91,6 +91,8 @@ namespace Aldato
 
             object tt = (object)null;
 
+            m_AdText = new string[0];
+            m_AdLink = new string[0];
             // The stored list uses the same format as the defaults below: one "id,url,text" entry
             // per line.
             tt = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PrivaRen\", "ad", "");
@@ -124,9 +126,9 @@ namespace Aldato
 		    while(ss.Length > 0)
 		    {
 			    i = ss.IndexOf("\n");
-			    // When no newline is found, the remainder is the last entry. A line starting with
-			    // a newline (i == 0) is also taken whole as the remainder.
-			    if(i > 0)
+			    // When no newline is found, the remainder is the last entry. An empty line gives an
+			    // empty entry, which the comma check below skips.
+			    if(i >= 0)
 			    {
 				    str = ss.Substring(0, i);
 				    ss = ss.Substring(i+1);

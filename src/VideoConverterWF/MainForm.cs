@@ -834,8 +834,8 @@ namespace VideoConverterWF {
         /// <param name="e"></param>        
         unsafe private void convertBtn_Click(object sender, EventArgs e) {
             Thread thread = null;
-            // An empty list starts nothing.
-            if (convertFilesList.Count <= 0) return;
+            // An empty list starts nothing, nor does a click while a stop waits for the worker.
+            if (convertFilesList.Count <= 0 || stopRequest) return;
 
             // The worker reads the shared Transcoder state, and the first file is index 0. The
             // thread is stored on entry 0, which is where the stop path later looks for it.
@@ -897,6 +897,7 @@ namespace VideoConverterWF {
             if (convertParams != null) {
                 ParamForm paramForm = new ParamForm(convertParams.outputFormat);
                 paramForm.ShowDialog();
+                paramForm.Dispose();
                 displayFileList();
             }
         }

@@ -57,7 +57,10 @@ public unsafe class EngineTests
             List<string> shown = Ui.Run(() => {
                 Ui.Click(w.Form, "convertBtn");
                 Ui.Until(() => started);
+                System.Threading.Thread worker = Transcoder.convertFilesList[0].convertThread;
                 Ui.Click(w.Form, "stopBtn");
+                Ui.Click(w.Form, "convertBtn");
+                Assert.Same(worker, Transcoder.convertFilesList[0].convertThread);
             }, Ui.Answer(DialogResult.OK));
             Assert.Equal(new[] { "Conversion stopped by user!" }, shown);
             Assert.True(w.Get<Button>("convertBtn").Visible);
