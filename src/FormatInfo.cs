@@ -15,10 +15,10 @@ public unsafe struct FormatInfo
     public int bitrate;      // audio, bit/s
     public int samplerate;   // audio, Hz
     public int vbitrate;     // video, bit/s
-    public int quality;      // video codec id (Module1.ov)
+    public int quality;      // video codec id (Module1.codecId)
     public int abitrate;
     public int asamplerate;
-    public int acodec;       // audio codec id (Module1.ov)
+    public int acodec;       // audio codec id (Module1.codecId)
     public double duration;  // seconds
     public int videoStream;  // index of the video stream converted
     public int audioStream;  // index of the audio stream converted, -1 for none

@@ -27,18 +27,18 @@ public static unsafe class Module1
         new string[][] { null, new[] { "libmp3lame", "mp3" }, new[] { "aac", "libfaac" },
             new[] { "mp2" }, new[] { "wmav1" }, new[] { "wmav2" }, new[] { "ac3" } } };
 
-    public static string ot(sbyte* s)
+    public static string fromCString(sbyte* s)
     {
         return Marshal.PtrToStringAnsi((IntPtr)s);
     }
 
-    public static sbyte* os(string s)
+    public static sbyte* toCString(string s)
     {
         return (sbyte*)Marshal.StringToHGlobalAnsi(s);
     }
 
     /// <summary>Seconds since 1970, like C's time.</summary>
-    public static long pi(int t)
+    public static long time(int t)
     {
         return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
@@ -53,7 +53,7 @@ public static unsafe class Module1
     }
 
     /// <summary>Copies a container name into FormatInfo.format.</summary>
-    public static void oz(sbyte* dst, sbyte* src)
+    public static void copyFormat(sbyte* dst, sbyte* src)
     {
         strcpy_s(dst, 32, src);
     }
@@ -62,9 +62,9 @@ public static unsafe class Module1
     /// The codec id of a codec or encoder name of media type 0 (video) or 1 (audio), 0 when
     /// unknown. Both kinds of name are known whatever encoder says.
     /// </summary>
-    public static int ov(sbyte* name, int type, int encoder)
+    public static int codecId(sbyte* name, int type, int encoder)
     {
-        return codecId(ot(name), type);
+        return codecId(fromCString(name), type);
     }
 
     private static int codecId(string name, int type)
@@ -76,7 +76,7 @@ public static unsafe class Module1
     }
 
     /// <summary>Sets fi's video and audio codec ids to the defaults of the container.</summary>
-    public static void oy(sbyte* format, FormatInfo* fi)
+    public static void setDefaultCodecs(sbyte* format, FormatInfo* fi)
     {
         int i = container(format);
         if (i < 0) return;
@@ -85,17 +85,17 @@ public static unsafe class Module1
     }
 
     /// <summary>Writes the container name into fi, with its default codecs.</summary>
-    public static void ox(FormatInfo* fi, sbyte* format)
+    public static void setFormat(FormatInfo* fi, sbyte* format)
     {
-        oz(&fi->format, format);
-        oy(format, fi);
+        copyFormat(&fi->format, format);
+        setDefaultCodecs(format, fi);
     }
 
     /// <summary>The FFmpeg muxer that writes a container.</summary>
     public static string muxer(sbyte* format)
     {
         int i = container(format);
-        return i < 0 ? ot(format) : containers[i, 1];
+        return i < 0 ? fromCString(format) : containers[i, 1];
     }
 
     /// <summary>The encoder the engine runs for a codec id, null when unknown.</summary>
@@ -106,7 +106,7 @@ public static unsafe class Module1
 
     private static int container(sbyte* format)
     {
-        string name = ot(format);
+        string name = fromCString(format);
         for (int i = 0; i < containers.GetLength(0); i++)
             if (containers[i, 0] == name)
                 return i;

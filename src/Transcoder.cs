@@ -53,8 +53,8 @@ public static unsafe class Transcoder
         if (videoStreams[0] == null) return false;
 
         *fi = new FormatInfo();
-        Module1.strcpy_s((sbyte*)fi, 260, Module1.os(file));
-        Module1.oz(&fi->format, Module1.os(value(container, "format_name").Split(',')[0]));
+        Module1.strcpy_s((sbyte*)fi, 260, Module1.toCString(file));
+        Module1.copyFormat(&fi->format, Module1.toCString(value(container, "format_name").Split(',')[0]));
         fi->duration = number(container, "duration");
         fi->audioStream = -1;
         int audioBitrates = 0;
@@ -115,7 +115,7 @@ public static unsafe class Transcoder
         ffmpeg.WaitForExit();
         if (stopProcess) return false;
         if (ffmpeg.ExitCode != 0) {
-            messageDelegate(Module1.os(error));
+            messageDelegate(Module1.toCString(error));
             return false;
         }
         return true;
@@ -134,7 +134,7 @@ public static unsafe class Transcoder
     // MainForm joins folders and names with backslashes; ffmpeg takes this platform's separator.
     private static string path(FormatInfo* fi)
     {
-        return Module1.ot((sbyte*)fi).Replace('\\', Path.DirectorySeparatorChar);
+        return Module1.fromCString((sbyte*)fi).Replace('\\', Path.DirectorySeparatorChar);
     }
 
     private static string quote(string s)
@@ -161,7 +161,7 @@ public static unsafe class Transcoder
         for (int i = 0; i < found.Count; i++) {
             list[i] = (AVStream*)Marshal.AllocHGlobal(sizeof(AVStream));
             list[i]->index = (int)number(found[i], "index");
-            list[i]->title = Module1.os(value(found[i], "TAG:title"));
+            list[i]->title = Module1.toCString(value(found[i], "TAG:title"));
         }
         list[found.Count] = null;
         return list;

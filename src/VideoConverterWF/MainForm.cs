@@ -43,7 +43,7 @@ namespace VideoConverterWF {
             if(Advertising.m_AdLink.Length>0) {
                 // The starting ad index is kept in range with a modulo on the ad count. It is
                 // skipped when there are no ads, which avoids dividing by zero.
-                adIterator = (int)(Module1.pi(0) % Advertising.m_AdLink.Length);
+                adIterator = (int)(Module1.time(0) % Advertising.m_AdLink.Length);
             }
             
             // Setting this fires the format-change handler. With an empty list it finds nothing
@@ -732,7 +732,7 @@ namespace VideoConverterWF {
                             // progress bar and status are reset, and the controls stay locked.
                             if (Transcoder.currentFile < Transcoder.convertFilesList.Count) {
                                 convertProgress.Value = 0;
-                                showMessageUI(String.Format("{0}", Module1.ot((sbyte*)convertFilesList[Transcoder.currentFile].inputFormat)));                                
+                                showMessageUI(String.Format("{0}", Module1.fromCString((sbyte*)convertFilesList[Transcoder.currentFile].inputFormat)));                                
                                 break;
                             } else {                                                             
                                 // When the batch is done, either the machine is shut down or the
@@ -845,9 +845,9 @@ namespace VideoConverterWF {
             Transcoder.registered = registered;
             thread.Start();
             Transcoder.convertFilesList[0].convertThread = thread;
-            showMessageUI(String.Format("{0}", Module1.ot((sbyte*)convertFilesList[0].inputFormat)));
+            showMessageUI(String.Format("{0}", Module1.fromCString((sbyte*)convertFilesList[0].inputFormat)));
             manageControls(false);
-            begTime = Module1.pi(0);
+            begTime = Module1.time(0);
         }        
 
         /// <summary>
@@ -873,14 +873,14 @@ namespace VideoConverterWF {
 
             ConvertParams convertParams = findParamsInList("");
             if (convertParams != null) {
-                if (Module1.ot(&convertParams.outputFormat->format) != outputFormatCbx.Text) {
+                if (Module1.fromCString(&convertParams.outputFormat->format) != outputFormatCbx.Text) {
 
                     // Changing the container renames the output with the new extension before the
                     // container field is written. A change to the same container does nothing.
-                    Module1.strcpy_s((sbyte*)convertParams.outputFormat,260,Module1.os(getUniName(Module1.ot((sbyte*)convertParams.outputFormat), getFileExtFromFormat(Module1.os(outputFormatCbx.Text)))));
-                    outputFileTxt.Text = Module1.ot((sbyte*)convertParams.outputFormat);
+                    Module1.strcpy_s((sbyte*)convertParams.outputFormat,260,Module1.toCString(getUniName(Module1.fromCString((sbyte*)convertParams.outputFormat), getFileExtFromFormat(Module1.toCString(outputFormatCbx.Text)))));
+                    outputFileTxt.Text = Module1.fromCString((sbyte*)convertParams.outputFormat);
 
-                    Module1.ox(convertParams.outputFormat,Module1.os(outputFormatCbx.Text));
+                    Module1.setFormat(convertParams.outputFormat,Module1.toCString(outputFormatCbx.Text));
                     // The list is not rebuilt while files are being added.
                     if (!addWork) displayFileList();
                 }
@@ -916,7 +916,7 @@ namespace VideoConverterWF {
 
             if (saveFileDlg.ShowDialog() == DialogResult.OK) {
                 outputFileTxt.Text = saveFileDlg.FileName;
-                Module1.strcpy_s((sbyte*)Transcoder.convertParams.outputFormat,260,Module1.os(saveFileDlg.FileName));
+                Module1.strcpy_s((sbyte*)Transcoder.convertParams.outputFormat,260,Module1.toCString(saveFileDlg.FileName));
                 displayFileList();
             }
         }
@@ -1020,10 +1020,10 @@ Int32 wIDNewItem, string lpNewItem);
             // Nothing is written back when there is no selection, when the text already matches,
             // or while files are being added. This avoids renaming on the changes made by the code
             // itself.
-            if ((convertParams == null) || (Module1.ot((sbyte*)convertParams.outputFormat) == outputFileTxt.Text) || (addWork)) return;          
+            if ((convertParams == null) || (Module1.fromCString((sbyte*)convertParams.outputFormat) == outputFileTxt.Text) || (addWork)) return;          
             // A typed name is made unique against existing files, using the current container's
             // extension.
-            Module1.strcpy_s((sbyte*)convertParams.outputFormat,260,Module1.os(getUniName(outputFileTxt.Text, getFileExtFromFormat(&convertParams.outputFormat->format))));
+            Module1.strcpy_s((sbyte*)convertParams.outputFormat,260,Module1.toCString(getUniName(outputFileTxt.Text, getFileExtFromFormat(&convertParams.outputFormat->format))));
         }
 
         private void productAd_MouseEnter(object sender, EventArgs e) {
@@ -1118,7 +1118,7 @@ Int32 wIDNewItem, string lpNewItem);
                 if (param != null) {
                     // The "..." dialog works on the engine's current file: the one selected.
                     Transcoder.convertParams = param;
-                    outputFileTxt.Text = Module1.ot((sbyte*)param.outputFormat); 
+                    outputFileTxt.Text = Module1.fromCString((sbyte*)param.outputFormat); 
                     widthTbx.Text = Convert.ToString(param.outputFormat->width);
                     heightTbx.Text = Convert.ToString(param.outputFormat->height);
                     String fileFormat = new String(&param.outputFormat->format);
@@ -1181,8 +1181,8 @@ Int32 wIDNewItem, string lpNewItem);
                         if ((Object)param == (Object)newParam) continue;
                         param.outputFormat->bitrate = newParam.outputFormat->bitrate;
                         param.outputFormat->samplerate = newParam.outputFormat->samplerate;
-                        Module1.oz(&param.outputFormat->format,&newParam.outputFormat->format);
-                        Module1.strcpy_s((sbyte*)param.outputFormat, 260, Module1.os(getUniName(Module1.ot((sbyte*)param.outputFormat), getFileExtFromFormat(&param.outputFormat->format))));
+                        Module1.copyFormat(&param.outputFormat->format,&newParam.outputFormat->format);
+                        Module1.strcpy_s((sbyte*)param.outputFormat, 260, Module1.toCString(getUniName(Module1.fromCString((sbyte*)param.outputFormat), getFileExtFromFormat(&param.outputFormat->format))));
                         param.outputFormat->height = newParam.outputFormat->height;
                         param.outputFormat->vbitrate = newParam.outputFormat->vbitrate;
                         param.outputFormat->quality = newParam.outputFormat->quality;
@@ -1219,9 +1219,9 @@ Int32 wIDNewItem, string lpNewItem);
                 convParam = param;
                 FormatInfo* inputFormat = convParam.inputFormat;
                 string tmpStr = null;
-                tmpStr = Module1.ot((sbyte*)inputFormat);
+                tmpStr = Module1.fromCString((sbyte*)inputFormat);
                 ListViewItem item = new ListViewItem(tmpStr);
-                item.SubItems.Add(Module1.ot(&inputFormat->format));
+                item.SubItems.Add(Module1.fromCString(&inputFormat->format));
                 item.SubItems.Add(inputFormat->width + "x" + 
                                   inputFormat->height);
                 // Bitrates are kept in bits per second and shown in whole Kbps; for example,
@@ -1232,9 +1232,9 @@ Int32 wIDNewItem, string lpNewItem);
                 inputFilesLst.Items.Add(item);
 
                 FormatInfo* outputFormat = convParam.outputFormat;
-                tmpStr = Module1.ot((sbyte*)outputFormat);
+                tmpStr = Module1.fromCString((sbyte*)outputFormat);
                 ListViewItem item2 = new ListViewItem(tmpStr);
-                item2.SubItems.Add(Module1.ot(&outputFormat->format));
+                item2.SubItems.Add(Module1.fromCString(&outputFormat->format));
                 item2.SubItems.Add(outputFormat->width + "x" + 
                                    outputFormat->height);
                 item2.SubItems.Add((outputFormat->vbitrate / 1000) + " Kbps");
@@ -1290,9 +1290,9 @@ Int32 wIDNewItem, string lpNewItem);
                 if (change) {
                     string file = null;
                     foreach (ConvertParams param in convertFilesList) {
-                        file = Module1.ot((sbyte*)param.outputFormat);
+                        file = Module1.fromCString((sbyte*)param.outputFormat);
                         file = getFileName(file);
-						Module1.strcpy_s((sbyte*)param.outputFormat,260,Module1.os(outputDir + file));
+						Module1.strcpy_s((sbyte*)param.outputFormat,260,Module1.toCString(outputDir + file));
                     }
                     displayFileList();
                 }
@@ -1339,11 +1339,11 @@ Int32 wIDNewItem, string lpNewItem);
                     String[] profile = tag.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 					// The container is written before the unique name is built, because that name
 					// takes its extension from the new container.
-					Module1.oz(&convertParams.outputFormat->format, Module1.os(profile[0]));
-					Module1.strcpy_s((sbyte*)convertParams.outputFormat, 260, Module1.os(getUniName(Module1.ot((sbyte*)convertParams.outputFormat), getFileExtFromFormat(&convertParams.outputFormat->format))));
-                    outputFileTxt.Text = Module1.ot((sbyte*)convertParams.outputFormat);
-                    Module1.oy(&convertParams.outputFormat->format,convertParams.outputFormat);                    
-					convertParams.outputFormat->quality = (int)Module1.ov(Module1.os(profile[1]),0,1);
+					Module1.copyFormat(&convertParams.outputFormat->format, Module1.toCString(profile[0]));
+					Module1.strcpy_s((sbyte*)convertParams.outputFormat, 260, Module1.toCString(getUniName(Module1.fromCString((sbyte*)convertParams.outputFormat), getFileExtFromFormat(&convertParams.outputFormat->format))));
+                    outputFileTxt.Text = Module1.fromCString((sbyte*)convertParams.outputFormat);
+                    Module1.setDefaultCodecs(&convertParams.outputFormat->format,convertParams.outputFormat);                    
+					convertParams.outputFormat->quality = Module1.codecId(Module1.toCString(profile[1]),0,1);
                     int tWidth = Convert.ToInt32(profile[2]);
                     int tHeight = Convert.ToInt32(profile[3]);
                     int iWidth = convertParams.inputFormat->width;
@@ -1375,7 +1375,7 @@ Int32 wIDNewItem, string lpNewItem);
                     convertParams.outputFormat->width = tWidth;
                     convertParams.outputFormat->height = tHeight;
                     convertParams.outputFormat->vbitrate = Convert.ToInt32(profile[4]);
-                    convertParams.outputFormat->acodec = (int)Module1.ov(Module1.os(profile[6]),1,1);
+                    convertParams.outputFormat->acodec = Module1.codecId(Module1.toCString(profile[6]),1,1);
                     convertParams.outputFormat->bitrate = Convert.ToInt32(profile[7]);
                     convertParams.outputFormat->samplerate = Convert.ToInt32(profile[8]);
                     widthTbx.Text = Convert.ToString(convertParams.outputFormat->width);
@@ -1399,7 +1399,7 @@ Int32 wIDNewItem, string lpNewItem);
             ConvertParams convertParams = null;
             convertParams = findParamsInList("");
             if (convertParams != null) {
-                inputFile = Module1.ot((sbyte*)convertParams.inputFormat);
+                inputFile = Module1.fromCString((sbyte*)convertParams.inputFormat);
                 if (inputFile.Length <= 0) return;
                 if (File.Exists(inputFile)) {
                     Process.Start(inputFile);
@@ -1415,7 +1415,7 @@ Int32 wIDNewItem, string lpNewItem);
             ConvertParams convertParams = null;
             convertParams = findParamsInList("");
             if (convertParams != null) {
-                outputFile = Module1.ot((sbyte*)convertParams.outputFormat);
+                outputFile = Module1.fromCString((sbyte*)convertParams.outputFormat);
                 if (outputFile.Length <= 0) return;
                 if (File.Exists(outputFile)) {
                     Process.Start(outputFile);
@@ -1470,10 +1470,10 @@ Int32 wIDNewItem, string lpNewItem);
                     if (StreamSelectForm.needToShow) streamSelectForm.ShowDialog(this);
                 }
                 *convertParams.outputFormat = *convertParams.inputFormat;
-                string outputName = Module1.ot((sbyte*)convertParams.inputFormat);
+                string outputName = Module1.fromCString((sbyte*)convertParams.inputFormat);
                 if (outputDir.Length > 0) outputName = outputDir + getFileName(outputName);
-                Module1.strcpy_s((sbyte*)convertParams.outputFormat, 260, Module1.os(getUniName(outputName, getFileExtFromFormat(Module1.os(outputFormatCbx.Text)))));
-                Module1.ox(convertParams.outputFormat, Module1.os(outputFormatCbx.Text));
+                Module1.strcpy_s((sbyte*)convertParams.outputFormat, 260, Module1.toCString(getUniName(outputName, getFileExtFromFormat(Module1.toCString(outputFormatCbx.Text)))));
+                Module1.setFormat(convertParams.outputFormat, Module1.toCString(outputFormatCbx.Text));
                 convertFilesList.Add(convertParams);
                 Transcoder.convertParams = convertParams;
             }
@@ -1485,7 +1485,7 @@ Int32 wIDNewItem, string lpNewItem);
         /// Returns the file extension, with its dot, of an output container
         /// </summary>
         unsafe private string getFileExtFromFormat(sbyte* format) {
-            string name = Module1.ot(format);
+            string name = Module1.fromCString(format);
             if (name == "mpeg" || name == "vcd") return ".mpg";
             if (name == "dvd") return ".vob";
             return "." + name;
@@ -1495,7 +1495,7 @@ Int32 wIDNewItem, string lpNewItem);
         /// Returns the save dialog's filter index (from 1) of an output container
         /// </summary>
         unsafe private int getFilterIndexFromFormat(sbyte* format) {
-            return outputFormatCbx.Items.IndexOf(Module1.ot(format)) + 1;
+            return outputFormatCbx.Items.IndexOf(Module1.fromCString(format)) + 1;
         }
 
         private void widthTbx_TextChanged(object sender, EventArgs e) {

@@ -52,7 +52,7 @@ namespace VideoConverterWF
                     st = vStream[i];
                     if (st == null)
                         break;
-                    name = Module1.ot(st->title);
+                    name = Module1.fromCString(st->title);
                     // Untitled streams are listed by index alone; titled ones as "index - title",
                     // e.g. "1 - English".
                     if (name.Length != 0)
@@ -67,7 +67,7 @@ namespace VideoConverterWF
                     st = aStream[i];
                     if (st == null)
                         break;
-                    name = Module1.ot(st->title);
+                    name = Module1.fromCString(st->title);
                     if (name.Length != 0)
                         title = " - " + name;
                     else

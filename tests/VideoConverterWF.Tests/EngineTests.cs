@@ -149,12 +149,12 @@ public unsafe class EngineTests
     public void CodecNamesAndTheirAliasesGiveOneIdAndUnknownNamesNone()
     {
         foreach (string[] same in new[] { new[] { "libxvid", "mpeg4" }, new[] { "libx264", "h264" } })
-            Assert.Equal(Module1.ov(Module1.os(same[0]), 0, 1), Module1.ov(Module1.os(same[1]), 0, 1));
+            Assert.Equal(Module1.codecId(Module1.toCString(same[0]), 0, 1), Module1.codecId(Module1.toCString(same[1]), 0, 1));
         foreach (string[] same in new[] { new[] { "libfaac", "aac" }, new[] { "libmp3lame", "mp3" } })
-            Assert.Equal(Module1.ov(Module1.os(same[0]), 1, 1), Module1.ov(Module1.os(same[1]), 1, 1));
-        Assert.NotEqual(Module1.ov(Module1.os("wmv1"), 0, 1), Module1.ov(Module1.os("wmv2"), 0, 1));
-        Assert.Equal(0, Module1.ov(Module1.os("theora"), 0, 1));
-        Assert.Equal(0, Module1.ov(Module1.os("mpeg4"), 1, 1));
+            Assert.Equal(Module1.codecId(Module1.toCString(same[0]), 1, 1), Module1.codecId(Module1.toCString(same[1]), 1, 1));
+        Assert.NotEqual(Module1.codecId(Module1.toCString("wmv1"), 0, 1), Module1.codecId(Module1.toCString("wmv2"), 0, 1));
+        Assert.Equal(0, Module1.codecId(Module1.toCString("theora"), 0, 1));
+        Assert.Equal(0, Module1.codecId(Module1.toCString("mpeg4"), 1, 1));
     }
 
     [Fact]
@@ -165,7 +165,7 @@ public unsafe class EngineTests
         string[] audio = { "libmp3lame", "mp2", "aac", "wmav2", "ac3", "ac3", "mp2", "aac", "libmp3lame" };
         FormatInfo fi = new FormatInfo();
         for (int i = 0; i < containers.Length; i++) {
-            Module1.oy(Module1.os(containers[i]), &fi);
+            Module1.setDefaultCodecs(Module1.toCString(containers[i]), &fi);
             Assert.Equal(video[i] + " " + audio[i], Module1.encoder(0, fi.quality) + " " + Module1.encoder(1, fi.acodec));
         }
     }

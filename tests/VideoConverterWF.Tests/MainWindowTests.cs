@@ -135,7 +135,7 @@ public unsafe class MainWindowTests
             w.Add(new[] { Ui.Clip(dir, "a.avi", "320x240", 1) });
             File.WriteAllText(Path.Combine(dir, "taken.avi"), "");
             w.Get<TextBox>("outputFileTxt").Text = Path.Combine(dir, "taken.avi");
-            Assert.Equal(Path.Combine(dir, "taken0.avi"), Module1.ot((sbyte*)Output(w)));
+            Assert.Equal(Path.Combine(dir, "taken0.avi"), Module1.fromCString((sbyte*)Output(w)));
         }
     }
 
@@ -147,7 +147,7 @@ public unsafe class MainWindowTests
             string[] extensions = { ".avi", ".mpg", ".mov", ".wmv", ".vob", ".rm", ".mpg", ".mp4", ".flv" };
             ComboBox formats = w.Get<ComboBox>("outputFormatCbx");
             for (int i = 0; i < formats.Items.Count; i++) {
-                sbyte* format = Module1.os((string)formats.Items[i]);
+                sbyte* format = Module1.toCString((string)formats.Items[i]);
                 Assert.Equal(extensions[i], Ui.Call(w.Form, "getFileExtFromFormat", (IntPtr)format));
                 int index = (int)Ui.Call(w.Form, "getFilterIndexFromFormat", (IntPtr)format);
                 Assert.Equal("*" + extensions[i], filter[index * 2 - 1]);
