@@ -15,7 +15,7 @@ public unsafe struct FormatInfo
     public int bitrate;      // audio, bit/s
     public int samplerate;   // audio, Hz
     public int vbitrate;     // video, bit/s
-    public int quality;      // video codec id (Module1.codecId)
+    public int vcodec;       // video codec id (Module1.codecId)
     public int abitrate;
     public int asamplerate;
     public int acodec;       // audio codec id (Module1.codecId)

@@ -80,7 +80,7 @@ public static unsafe class Module1
     {
         int i = container(format);
         if (i < 0) return;
-        fi->quality = codecId(containers[i, 2], 0);
+        fi->vcodec = codecId(containers[i, 2], 0);
         fi->acodec = codecId(containers[i, 3], 1);
     }
 

@@ -91,7 +91,7 @@ public static unsafe class Transcoder
         if (input->audioStream >= 0) args.Append(" -map 0:").Append(input->audioStream);
         if (!registered) args.Append(" -t ").Append(length.ToString(CultureInfo.InvariantCulture));
         args.Append(" -f ").Append(Module1.muxer(&output->format));
-        if (Module1.encoder(0, output->quality) != null) args.Append(" -c:v ").Append(Module1.encoder(0, output->quality));
+        if (Module1.encoder(0, output->vcodec) != null) args.Append(" -c:v ").Append(Module1.encoder(0, output->vcodec));
         if (output->width > 0 && output->height > 0) args.Append(" -s ").Append(output->width).Append('x').Append(output->height);
         if (output->vbitrate > 0) args.Append(" -b:v ").Append(output->vbitrate);
         if (Module1.encoder(1, output->acodec) != null) args.Append(" -c:a ").Append(Module1.encoder(1, output->acodec));

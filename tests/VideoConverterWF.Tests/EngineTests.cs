@@ -166,7 +166,7 @@ public unsafe class EngineTests
         FormatInfo fi = new FormatInfo();
         for (int i = 0; i < containers.Length; i++) {
             Module1.setDefaultCodecs(Module1.toCString(containers[i]), &fi);
-            Assert.Equal(video[i] + " " + audio[i], Module1.encoder(0, fi.quality) + " " + Module1.encoder(1, fi.acodec));
+            Assert.Equal(video[i] + " " + audio[i], Module1.encoder(0, fi.vcodec) + " " + Module1.encoder(1, fi.acodec));
         }
     }
 }

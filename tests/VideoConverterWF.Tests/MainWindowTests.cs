@@ -50,7 +50,7 @@ public unsafe class MainWindowTests
             w.Get<ComboBox>("outputFormatCbx").SelectedItem = "dvd";
             Assert.Equal(Path.Combine(dir, "a0.vob"), w.Get<TextBox>("outputFileTxt").Text);
             Assert.Equal(new[] { Path.Combine(dir, "a0.vob"), "dvd" }, new[] { w.Outputs.Items[0].Text, w.Outputs.Items[0].SubItems[1].Text });
-            Assert.Equal("mpeg2video", Module1.encoder(0, Output(w)->quality));
+            Assert.Equal("mpeg2video", Module1.encoder(0, Output(w)->vcodec));
             Assert.Equal("ac3", Module1.encoder(1, Output(w)->acodec));
         }
     }
@@ -105,7 +105,7 @@ public unsafe class MainWindowTests
             Assert.Equal("mp4", w.Get<ComboBox>("outputFormatCbx").Text);
             Assert.Equal(Path.Combine(dir, "a0.mp4"), w.Outputs.Items[0].Text);
             Assert.Equal(new[] { 426, 320, 512000, 128000, 44100 }, new[] { o->width, o->height, o->vbitrate, o->bitrate, o->samplerate });
-            Assert.Equal("libx264", Module1.encoder(0, o->quality));
+            Assert.Equal("libx264", Module1.encoder(0, o->vcodec));
             Assert.Equal("aac", Module1.encoder(1, o->acodec));
         }
     }
