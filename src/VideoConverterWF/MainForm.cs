@@ -390,7 +390,7 @@ namespace VideoConverterWF {
             this.optionsBtn.Size = new System.Drawing.Size(50, 50);
             this.optionsBtn.TabIndex = 16;
             this.optionsBtn.UseVisualStyleBackColor = true;
-            this.optionsBtn.Click += new System.EventHandler(this.button1_Click_1);
+            this.optionsBtn.Click += new System.EventHandler(this.optionsBtn_Click);
             // 
             // helpBtn
             // 
@@ -401,7 +401,7 @@ namespace VideoConverterWF {
             this.helpBtn.Size = new System.Drawing.Size(50, 50);
             this.helpBtn.TabIndex = 17;
             this.helpBtn.UseVisualStyleBackColor = true;
-            this.helpBtn.Click += new System.EventHandler(this.button2_Click);
+            this.helpBtn.Click += new System.EventHandler(this.helpBtn_Click);
             // 
             // tabControl
             // 
@@ -732,7 +732,7 @@ namespace VideoConverterWF {
                             // progress bar and status are reset, and the controls stay locked.
                             if (Transcoder.currentFile < Transcoder.convertFilesList.Count) {
                                 convertProgress.Value = 0;
-                                showMessageUI(String.Format("{0}", Module1.fromCString((sbyte*)convertFilesList[Transcoder.currentFile].inputFormat)));                                
+                                showMessageUI(Module1.fromCString((sbyte*)convertFilesList[Transcoder.currentFile].inputFormat));                                
                                 break;
                             } else {                                                             
                                 // When the batch is done, either the machine is shut down or the
@@ -833,19 +833,18 @@ namespace VideoConverterWF {
         /// <param name="sender"></param>
         /// <param name="e"></param>        
         unsafe private void convertBtn_Click(object sender, EventArgs e) {
-            Thread thread = null;
             // An empty list starts nothing, nor does a click while a stop waits for the worker.
             if (convertFilesList.Count <= 0 || stopRequest) return;
 
             // The worker reads the shared Transcoder state, and the first file is index 0. The
             // thread is stored on entry 0, which is where the stop path later looks for it.
-            thread = new Thread(new ThreadStart(ConvertThread.ThreadProc));
+            Thread thread = new Thread(new ThreadStart(ConvertThread.ThreadProc));
             Transcoder.convertFilesList = convertFilesList;
             Transcoder.currentFile = 0;
             Transcoder.registered = registered;
             thread.Start();
             Transcoder.convertFilesList[0].convertThread = thread;
-            showMessageUI(String.Format("{0}", Module1.fromCString((sbyte*)convertFilesList[0].inputFormat)));
+            showMessageUI(Module1.fromCString((sbyte*)convertFilesList[0].inputFormat));
             manageControls(false);
             begTime = Module1.time(0);
         }        
@@ -1058,8 +1057,7 @@ Int32 wIDNewItem, string lpNewItem);
         }
 
         private string getSelectedFileName() {            
-            string inputFile = null;
-            inputFile = "";
+            string inputFile = "";
             int i = 0;
             while (i < inputFilesLst.Items.Count) {
                 if (inputFilesLst.Items[i].Selected) {
@@ -1087,7 +1085,6 @@ Int32 wIDNewItem, string lpNewItem);
 
         private ConvertParams findParamsInList(string file) {
             ConvertParams param = null;
-            param = null;
             int i = 0;
             // The match is by list position, so convertFilesList and inputFilesLst must stay in
             // the same order. An empty file name matches the first selected row. A non-empty name
@@ -1146,7 +1143,7 @@ Int32 wIDNewItem, string lpNewItem);
             displayFileList();
         }
 
-        private void button2_Click(object sender, EventArgs e) {
+        private void helpBtn_Click(object sender, EventArgs e) {
             Process.Start(Application.StartupPath + "\\help.chm");
         }
 
@@ -1168,7 +1165,6 @@ Int32 wIDNewItem, string lpNewItem);
         unsafe private void displayFileList() {
 
             int counter = 0;
-            ConvertParams convParam = null;
             // With apply-for-all on, the selected row's output settings are copied to every other
             // row first. Each row gets its own unique name with the copied container's extension.
             // The rows are then rebuilt from the updated list.
@@ -1178,7 +1174,7 @@ Int32 wIDNewItem, string lpNewItem);
                     foreach (ConvertParams param in convertFilesList) {
                         if (param == null) continue;
                         // The source row is skipped so it is not renamed against itself.
-                        if ((Object)param == (Object)newParam) continue;
+                        if (param == newParam) continue;
                         param.outputFormat->bitrate = newParam.outputFormat->bitrate;
                         param.outputFormat->samplerate = newParam.outputFormat->samplerate;
                         Module1.copyFormat(&param.outputFormat->format,&newParam.outputFormat->format);
@@ -1216,10 +1212,8 @@ Int32 wIDNewItem, string lpNewItem);
             // same file in the input list, the output list and convertFilesList, and the handlers
             // that link them depend on this.
             foreach (ConvertParams param in convertFilesList) {
-                convParam = param;
-                FormatInfo* inputFormat = convParam.inputFormat;
-                string tmpStr = null;
-                tmpStr = Module1.fromCString((sbyte*)inputFormat);
+                FormatInfo* inputFormat = param.inputFormat;
+                string tmpStr = Module1.fromCString((sbyte*)inputFormat);
                 ListViewItem item = new ListViewItem(tmpStr);
                 item.SubItems.Add(Module1.fromCString(&inputFormat->format));
                 item.SubItems.Add(inputFormat->width + "x" + 
@@ -1231,7 +1225,7 @@ Int32 wIDNewItem, string lpNewItem);
                 item.ToolTipText = tmpStr;
                 inputFilesLst.Items.Add(item);
 
-                FormatInfo* outputFormat = convParam.outputFormat;
+                FormatInfo* outputFormat = param.outputFormat;
                 tmpStr = Module1.fromCString((sbyte*)outputFormat);
                 ListViewItem item2 = new ListViewItem(tmpStr);
                 item2.SubItems.Add(Module1.fromCString(&outputFormat->format));
@@ -1264,7 +1258,7 @@ Int32 wIDNewItem, string lpNewItem);
             shutdownComputer = Convert.ToBoolean((String)Registry.GetValue(keyPath, "shutdownComputer", "False"));
         }
 
-        unsafe private void button1_Click_1(object sender, EventArgs e) {
+        unsafe private void optionsBtn_Click(object sender, EventArgs e) {
             OptionsForm optionsForm = new OptionsForm(outputDir, applyForAll, shutdownComputer);
             if (optionsForm.ShowDialog() == DialogResult.OK) {
                 // A directory that does not exist is reported and the old one is kept. An empty
@@ -1321,8 +1315,6 @@ Int32 wIDNewItem, string lpNewItem);
 
         unsafe private void profileTree_AfterSelect(object sender, TreeViewEventArgs e) {
             ConvertParams convertParams = null;
-            convertParams = null;
-            char[] delimiters = null;
             if (e.Node.IsSelected && e.Node.Tag != null) {
 
                 string tag = e.Node.Tag.ToString();
@@ -1331,7 +1323,7 @@ Int32 wIDNewItem, string lpNewItem);
                 // the input row currently selected.
                 if (tag.Length > 5 && convertParams != null) {
                     
-					delimiters = new char[] { ',' };
+					char[] delimiters = new char[] { ',' };
                     // A profile tag is a comma list: container, video codec, width, height, video
                     // bitrate, frame rate, audio codec, audio bitrate, sample rate. Index 5, the
                     // frame rate, is never read here. Empty entries are dropped, so a blank field
@@ -1395,9 +1387,7 @@ Int32 wIDNewItem, string lpNewItem);
         /// <param name="e"></param>
         unsafe private void inputFilesLst_DoubleClick(object sender, EventArgs e) {
             String inputFile = null;
-            inputFile = null;
-            ConvertParams convertParams = null;
-            convertParams = findParamsInList("");
+            ConvertParams convertParams = findParamsInList("");
             if (convertParams != null) {
                 inputFile = Module1.fromCString((sbyte*)convertParams.inputFormat);
                 if (inputFile.Length <= 0) return;
@@ -1411,9 +1401,7 @@ Int32 wIDNewItem, string lpNewItem);
 
         unsafe private void outputFilesLst_DoubleClick(object sender, EventArgs e) {
             String outputFile = null;
-            outputFile = null;
-            ConvertParams convertParams = null;
-            convertParams = findParamsInList("");
+            ConvertParams convertParams = findParamsInList("");
             if (convertParams != null) {
                 outputFile = Module1.fromCString((sbyte*)convertParams.outputFormat);
                 if (outputFile.Length <= 0) return;
@@ -1435,16 +1423,15 @@ Int32 wIDNewItem, string lpNewItem);
             adIterator++;       
             // The index wraps to 0 after the last ad.
             if(adIterator == Advertising.m_AdText.Length) adIterator=0;
-            productAd.Text = (string)Advertising.m_AdText.GetValue(adIterator);       
+            productAd.Text = Advertising.m_AdText[adIterator];       
        }
         
        
         private void profileTree_Click(object sender, EventArgs e) {
             // Clicking an already selected node does not raise AfterSelect, so the profile is
             // applied again here.
-            TreeViewEventArgs tEvent = null;
             if(profileTree.SelectedNode != null) {
-                tEvent = new TreeViewEventArgs(profileTree.SelectedNode);
+                TreeViewEventArgs tEvent = new TreeViewEventArgs(profileTree.SelectedNode);
                 profileTree_AfterSelect(sender, tEvent);
             }
         }
@@ -1531,7 +1518,7 @@ Int32 wIDNewItem, string lpNewItem);
         }
 
         private void productAd_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
-            Process.Start((string)Advertising.m_AdLink.GetValue(adIterator));
+            Process.Start(Advertising.m_AdLink[adIterator]);
         }
 
         private void aldatoLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
