@@ -75,11 +75,9 @@ constructed = true;
             this.groupBox1.Controls.Add(this.label2);
             this.groupBox1.Controls.Add(this.pictureBox1);
             this.groupBox1.Controls.Add(this.product);
-            System.Drawing.Point groupBox1_Loc = new System.Drawing.Point(11, 9);
-            this.groupBox1.Location = groupBox1_Loc;
+            this.groupBox1.Location = new System.Drawing.Point(11, 9);
             this.groupBox1.Name = "groupBox1";
-            System.Drawing.Size groupBox1_Size = new System.Drawing.Size(373, 92);
-            this.groupBox1.Size = groupBox1_Size;
+            this.groupBox1.Size = new System.Drawing.Size(373, 92);
             this.groupBox1.TabIndex = 6;
             this.groupBox1.TabStop = false;
             this.groupBox1.Text = "Development";
@@ -87,13 +85,10 @@ constructed = true;
             // linkLabel1
             // 
             this.linkLabel1.AutoSize = true;
-            System.Windows.Forms.LinkArea linkLabel1_LinkArea = new System.Windows.Forms.LinkArea(8, 21);
-            this.linkLabel1.LinkArea = linkLabel1_LinkArea;
-            System.Drawing.Point linkLabel1_Loc = new System.Drawing.Point(205, 61);
-            this.linkLabel1.Location = linkLabel1_Loc;
+            this.linkLabel1.LinkArea = new System.Windows.Forms.LinkArea(8, 21);
+            this.linkLabel1.Location = new System.Drawing.Point(205, 61);
             this.linkLabel1.Name = "linkLabel1";
-            System.Drawing.Size linkLabel1_Size = new System.Drawing.Size(162, 17);
-            this.linkLabel1.Size = linkLabel1_Size;
+            this.linkLabel1.Size = new System.Drawing.Size(162, 17);
             this.linkLabel1.TabIndex = 6;
             this.linkLabel1.TabStop = true;
             this.linkLabel1.Text = "e-mail: soft@privaren.example";
@@ -101,24 +96,19 @@ constructed = true;
             // 
             // version
             // 
-            System.Drawing.Point version_Loc = new System.Drawing.Point(202, 32);
-            this.version.Location = version_Loc;
+            this.version.Location = new System.Drawing.Point(202, 32);
             this.version.Name = "version";
-            System.Drawing.Size version_Size = new System.Drawing.Size(113, 13);
-            this.version.Size = version_Size;
+            this.version.Size = new System.Drawing.Size(113, 13);
             this.version.TabIndex = 4;
             this.version.Text = "version";
             // 
             // label2
             // 
             this.label2.AutoSize = true;
-            System.Windows.Forms.LinkArea label2_LinkArea = new System.Windows.Forms.LinkArea(4, 12);
-            this.label2.LinkArea = label2_LinkArea;
-            System.Drawing.Point label2_Loc = new System.Drawing.Point(47, 61);
-            this.label2.Location = label2_Loc;
+            this.label2.LinkArea = new System.Windows.Forms.LinkArea(4, 12);
+            this.label2.Location = new System.Drawing.Point(47, 61);
             this.label2.Name = "label2";
-            System.Drawing.Size label2_Size = new System.Drawing.Size(122, 17);
-            this.label2.Size = label2_Size;
+            this.label2.Size = new System.Drawing.Size(122, 17);
             this.label2.TabIndex = 3;
             this.label2.TabStop = true;
             this.label2.Tag = "";
@@ -127,31 +117,25 @@ constructed = true;
             // 
             // pictureBox1
             // 
-            System.Drawing.Point pictureBox1_Loc = new System.Drawing.Point(6, 19);
-            this.pictureBox1.Location = pictureBox1_Loc;
+            this.pictureBox1.Location = new System.Drawing.Point(6, 19);
             this.pictureBox1.Name = "pictureBox1";
-            System.Drawing.Size pictureBox1_Size = new System.Drawing.Size(32, 32);
-            this.pictureBox1.Size = pictureBox1_Size;
+            this.pictureBox1.Size = new System.Drawing.Size(32, 32);
             this.pictureBox1.TabIndex = 1;
             this.pictureBox1.TabStop = false;
             // 
             // product
             // 
-            System.Drawing.Point product_Loc = new System.Drawing.Point(44, 32);
-            this.product.Location = product_Loc;
+            this.product.Location = new System.Drawing.Point(44, 32);
             this.product.Name = "product";
-            System.Drawing.Size product_Size = new System.Drawing.Size(152, 13);
-            this.product.Size = product_Size;
+            this.product.Size = new System.Drawing.Size(152, 13);
             this.product.TabIndex = 2;
             this.product.Text = "product";
             // 
             // okBtn
             // 
-            System.Drawing.Point okBtn_Loc = new System.Drawing.Point(314, 107);
-            this.okBtn.Location = okBtn_Loc;
+            this.okBtn.Location = new System.Drawing.Point(314, 107);
             this.okBtn.Name = "okBtn";
-            System.Drawing.Size okBtn_Size = new System.Drawing.Size(70, 20);
-            this.okBtn.Size = okBtn_Size;
+            this.okBtn.Size = new System.Drawing.Size(70, 20);
             this.okBtn.TabIndex = 5;
             this.okBtn.Text = "OK";
             this.okBtn.UseVisualStyleBackColor = true;
@@ -159,11 +143,9 @@ constructed = true;
             // 
             // AboutDlg
             // 
-            System.Drawing.SizeF AboutDlg_AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleDimensions = AboutDlg_AutoScaleDimensions;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            System.Drawing.Size AboutDlg_ClientSize = new System.Drawing.Size(396, 136);
-            this.ClientSize = AboutDlg_ClientSize;
+            this.ClientSize = new System.Drawing.Size(396, 136);
             this.Controls.Add(this.groupBox1);
             this.Controls.Add(this.okBtn);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;

@@ -128,12 +128,10 @@ namespace VideoConverterWF
             // 
             // OKBtn
             // 
-            System.Drawing.Point okBtn_Loc = new System.Drawing.Point(267, 112);
-            this.OKBtn.Location = okBtn_Loc;
+            this.OKBtn.Location = new System.Drawing.Point(267, 112);
             this.OKBtn.Margin = new System.Windows.Forms.Padding(4, 4, 4, 4);
             this.OKBtn.Name = "OKBtn";
-            System.Drawing.Size okBtn_Size = new System.Drawing.Size(100, 25);
-            this.OKBtn.Size = okBtn_Size;
+            this.OKBtn.Size = new System.Drawing.Size(100, 25);
             this.OKBtn.TabIndex = 0;
             this.OKBtn.Text = "OK";
             this.OKBtn.UseVisualStyleBackColor = true;
@@ -142,24 +140,20 @@ namespace VideoConverterWF
             // label1
             // 
             this.label1.AutoSize = true;
-            System.Drawing.Point label1_Loc = new System.Drawing.Point(16, 84);
-            this.label1.Location = label1_Loc;
+            this.label1.Location = new System.Drawing.Point(16, 84);
             this.label1.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
             this.label1.Name = "label1";
-            System.Drawing.Size label1_Size = new System.Drawing.Size(103, 17);
-            this.label1.Size = label1_Size;
+            this.label1.Size = new System.Drawing.Size(103, 17);
             this.label1.TabIndex = 1;
             this.label1.Text = "Video stream #";
             // 
             // label2
             // 
             this.label2.AutoSize = true;
-            System.Drawing.Point label2_Loc = new System.Drawing.Point(17, 121);
-            this.label2.Location = label2_Loc;
+            this.label2.Location = new System.Drawing.Point(17, 121);
             this.label2.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
             this.label2.Name = "label2";
-            System.Drawing.Size label2_Size = new System.Drawing.Size(103, 17);
-            this.label2.Size = label2_Size;
+            this.label2.Size = new System.Drawing.Size(103, 17);
             this.label2.TabIndex = 2;
             this.label2.Text = "Audio stream #";
             // 
@@ -167,58 +161,48 @@ namespace VideoConverterWF
             // 
             this.videoCbx.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.videoCbx.FormattingEnabled = true;
-            System.Drawing.Point _videoCbx_Loc = new System.Drawing.Point(128, 74);
-            this.videoCbx.Location = _videoCbx_Loc;
+            this.videoCbx.Location = new System.Drawing.Point(128, 74);
             this.videoCbx.Margin = new System.Windows.Forms.Padding(4, 4, 4, 4);
             this.videoCbx.Name = "videoCbx";
-            System.Drawing.Size _videoCbx_Size = new System.Drawing.Size(105, 24);
-            this.videoCbx.Size = _videoCbx_Size;
+            this.videoCbx.Size = new System.Drawing.Size(105, 24);
             this.videoCbx.TabIndex = 3;
             // 
             // audioCbx
             // 
             this.audioCbx.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.audioCbx.FormattingEnabled = true;
-            System.Drawing.Point _audioCbx_Loc = new System.Drawing.Point(129, 111);
-            this.audioCbx.Location = _audioCbx_Loc;
+            this.audioCbx.Location = new System.Drawing.Point(129, 111);
             this.audioCbx.Margin = new System.Windows.Forms.Padding(4, 4, 4, 4);
             this.audioCbx.Name = "audioCbx";
-            System.Drawing.Size _audioCbx_Size = new System.Drawing.Size(104, 24);
-            this.audioCbx.Size = _audioCbx_Size;
+            this.audioCbx.Size = new System.Drawing.Size(104, 24);
             this.audioCbx.TabIndex = 4;
-            this.audioCbx.SelectedIndexChanged += new System.EventHandler(this.comboBox2_SelectedIndexChanged);
+            this.audioCbx.SelectedIndexChanged += new System.EventHandler(this.audioCbx_SelectedIndexChanged);
             // 
             // label3
             // 
             this.label3.AutoSize = true;
-            System.Drawing.Point label3_Loc = new System.Drawing.Point(16, 11);
-            this.label3.Location = label3_Loc;
+            this.label3.Location = new System.Drawing.Point(16, 11);
             this.label3.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
             this.label3.Name = "label3";
-            System.Drawing.Size label3_Size = new System.Drawing.Size(353, 17);
-            this.label3.Size = label3_Size;
+            this.label3.Size = new System.Drawing.Size(353, 17);
             this.label3.TabIndex = 5;
             this.label3.Text = "Source file contains several streams of  the same type.";
             // 
             // label4
             // 
             this.label4.AutoSize = true;
-            System.Drawing.Point label4_Loc = new System.Drawing.Point(16, 38);
-            this.label4.Location = label4_Loc;
+            this.label4.Location = new System.Drawing.Point(16, 38);
             this.label4.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
             this.label4.Name = "label4";
-            System.Drawing.Size label4_Size = new System.Drawing.Size(320, 17);
-            this.label4.Size = label4_Size;
+            this.label4.Size = new System.Drawing.Size(320, 17);
             this.label4.TabIndex = 6;
             this.label4.Text = "Select streams you want to include into target file.";
             // 
             // StreamSelectForm
             // 
-            System.Drawing.SizeF streamSelectForm_AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
-            this.AutoScaleDimensions = streamSelectForm_AutoScaleDimensions;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            System.Drawing.Size streamSelectForm_ClientSize = new System.Drawing.Size(379, 149);
-            this.ClientSize = streamSelectForm_ClientSize;
+            this.ClientSize = new System.Drawing.Size(379, 149);
             this.Controls.Add(this.label4);
             this.Controls.Add(this.label3);
             this.Controls.Add(this.audioCbx);
@@ -271,7 +255,7 @@ namespace VideoConverterWF
             Close();
         }
 
-        private void comboBox2_SelectedIndexChanged(object sender, System.EventArgs e)
+        private void audioCbx_SelectedIndexChanged(object sender, System.EventArgs e)
         {
 
         }
