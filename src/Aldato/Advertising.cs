@@ -85,87 +85,87 @@ namespace Aldato
         }
         public void InitAdList()
         {
-            string ss = null, str = null;
+            string adList = null, line = null;
             int i;
-            string tmp = null, tmp1 = null, rss=null;
+            string link = null, text = null, productId=null;
 
-            object tt = (object)null;
+            object value = null;
 
             m_AdText = new string[0];
             m_AdLink = new string[0];
             // The stored list uses the same format as the defaults below: one "id,url,text" entry
             // per line.
-            tt = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PrivaRen\", "ad", "");
-            if(tt!=null)
-                ss = (string)tt;
+            value = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PrivaRen\", "ad", "");
+            if(value!=null)
+                adList = (string)value;
             else
-                ss = "";
+                adList = "";
 
             // The value name carries the product id, e.g. prodId 14 reads "time14". The cast
             // assumes a DWORD value.
-            tt = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PrivaRen\",
-                "time" + String.Format("{0:D}", m_prodId), (Int32)0);
-            if (tt != null)
-                m_LastUpdate = (Int32)tt;
+            value = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\PrivaRen\",
+                "time" + String.Format("{0:D}", m_prodId), 0);
+            if (value != null)
+                m_LastUpdate = (Int32)value;
             else
                 m_LastUpdate = 0;
 
             // Anything shorter than 10 characters, including a missing value, is treated as no
             // stored list and replaced with the built-in defaults.
-            if (ss.Length < 10)
+            if (adList.Length < 10)
             {
-                ss = "2,http://www.privaren.example/dvd-converter.html,DVD Converter - rips and converts your DVD video into avi, mpeg files\n";
-                ss += "18,http://www.privaren.example/converter.html,Movie Converter - converts and resizes Avi, Mpeg, Mov, etc. video\n";
-                ss += "14,http://www.privaren.example/3gp-converter.html,3gp Converter - converts video for you mobile\n";
-                ss += "13,http://www.privaren.example/downloader.html,Movie Downloader - searches and downloads video, music, pictures from the site\n";
-                ss += "8,http://www.privaren.example/splitter.html,Movie Splitter - helps you to split movie into small video clips\n";
-                ss += "12,http://www.privaren.example/photo-gallery.html,Photo Gallery - helps you to create photo and video album\n";
-                ss += "19,http://www.privaren.example/video-joiner.html,Movie Joiner - joins several video files into large one";
+                adList = "2,http://www.privaren.example/dvd-converter.html,DVD Converter - rips and converts your DVD video into avi, mpeg files\n";
+                adList += "18,http://www.privaren.example/converter.html,Movie Converter - converts and resizes Avi, Mpeg, Mov, etc. video\n";
+                adList += "14,http://www.privaren.example/3gp-converter.html,3gp Converter - converts video for you mobile\n";
+                adList += "13,http://www.privaren.example/downloader.html,Movie Downloader - searches and downloads video, music, pictures from the site\n";
+                adList += "8,http://www.privaren.example/splitter.html,Movie Splitter - helps you to split movie into small video clips\n";
+                adList += "12,http://www.privaren.example/photo-gallery.html,Photo Gallery - helps you to create photo and video album\n";
+                adList += "19,http://www.privaren.example/video-joiner.html,Movie Joiner - joins several video files into large one";
             }
 
-		    while(ss.Length > 0)
+		    while(adList.Length > 0)
 		    {
-			    i = ss.IndexOf("\n");
+			    i = adList.IndexOf("\n");
 			    // When no newline is found, the remainder is the last entry. An empty line gives an
 			    // empty entry, which the comma check below skips.
 			    if(i >= 0)
 			    {
-				    str = ss.Substring(0, i);
-				    ss = ss.Substring(i+1);
+				    line = adList.Substring(0, i);
+				    adList = adList.Substring(i+1);
 			    }
 			    else
 			    {
-				    str = ss;
-				    ss = "";
+				    line = adList;
+				    adList = "";
 			    }
-			    i = str.IndexOf(",");
+			    i = line.IndexOf(",");
 			    // Lines without a comma after at least one character are skipped.
 			    if(i > 0)
 			    {
-				    rss = str.Substring(0, i);
+				    productId = line.Substring(0, i);
 
                     // The running product's own entry is left out, so the list only promotes other
                     // products.
-                    if(String.Compare(rss, String.Format("{0:D}", m_prodId))==0)
+                    if(String.Compare(productId, String.Format("{0:D}", m_prodId))==0)
                         continue;
 
 
-				    str = str.Substring(i + 1);
-				    i = str.IndexOf(",");
+				    line = line.Substring(i + 1);
+				    i = line.IndexOf(",");
 				    if(i > 0)
 				    {
 					    // The link goes through a redirect with the id and target page, e.g. id 2
 					    // and ".../dvd-converter.html" give "...c?a=2&u=.../dvd-converter.html".
-					    tmp = "http://a.privaren.example/cgi-bin/c?a=" +
-					          rss + "&u=" +
-					          str.Substring(0, i);
-					    tmp1 = str.Substring(i + 1);
+					    link = "http://a.privaren.example/cgi-bin/c?a=" +
+					          productId + "&u=" +
+					          line.Substring(0, i);
+					    text = line.Substring(i + 1);
                         // Both arrays grow together, so index n of m_AdText always matches index n
                         // of m_AdLink.
                         Array.Resize(ref m_AdText, m_AdText.Length + 1);
                         Array.Resize(ref m_AdLink, m_AdLink.Length + 1);
-                        m_AdText.SetValue(tmp1, m_AdText.Length - 1);
-                        m_AdLink.SetValue(tmp, m_AdLink.Length - 1);
+                        m_AdText.SetValue(text, m_AdText.Length - 1);
+                        m_AdLink.SetValue(link, m_AdLink.Length - 1);
 				    }
 			    }
 		    }

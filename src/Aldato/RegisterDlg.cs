@@ -66,7 +66,7 @@ namespace Aldato
             }
         }
 
-        private void px()
+        private void __Dispose()
         {
             if (components != null) 
             {
@@ -319,12 +319,12 @@ namespace Aldato
             this.Close();
         }
 
-        protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
                 try{
-                this.px();
+                this.__Dispose();
                 } finally {
                     base.Dispose(disposing);
                 }
